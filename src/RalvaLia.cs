@@ -249,7 +249,7 @@ timerIndex = setTimeout('GalvoRixScroll()', 0);
                         sb = new StringBuilder();
                         List = SPContext.Current.Web.Lists[SPListName];
                         ListView = List.Views[SPListView];
-                        foreach (SPListItem item in List.Items)
+                        foreach (SPListItem item in List.GetItems(ListView))
                         {
                             sb.Append("<table cellspacing='0' cellpadding='0' border='0' width='100%'>");
                             foreach (String field in ListView.ViewFields)

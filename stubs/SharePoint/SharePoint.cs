@@ -1,5 +1,6 @@
 // Stand-in for SharePoint's object model (Microsoft.SharePoint, Microsoft.SharePoint.Utilities), which can't be
 // had here: a site that the host sets as SPContext.Current, its lists, their items, views and fields.
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -37,6 +38,12 @@ namespace Microsoft.SharePoint
         public List<SPListItem> Items { get; } = new List<SPListItem>();
         public SPTitledCollection<SPView> Views { get; } = new SPTitledCollection<SPView>();
         public SPFieldCollection Fields { get; } = new SPFieldCollection();
+
+        /// <summary>The items that the view selects, in its order.</summary>
+        public List<SPListItem> GetItems(SPView view)
+        {
+            return (view.Query == null ? Items : view.Query(Items)).ToList();
+        }
     }
 
     /// <summary>An item's values by field title.</summary>
@@ -48,6 +55,9 @@ namespace Microsoft.SharePoint
     {
         /// <summary>The internal names of the fields that the view shows.</summary>
         public List<string> ViewFields { get; } = new List<string>();
+
+        /// <summary>Stands in for the view's query and row limit: filters, sorts and limits the list's items; null selects all.</summary>
+        public Func<IEnumerable<SPListItem>, IEnumerable<SPListItem>> Query { get; set; }
     }
 
     public class SPField : SPTitled
