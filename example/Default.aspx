@@ -1,6 +1,7 @@
 <%@ Page Language="C#" %>
 <%@ Import Namespace="System.Collections.Generic" %>
 <%@ Import Namespace="System.IO" %>
+<%@ Import Namespace="System.Linq" %>
 <%@ Import Namespace="System.Reflection" %>
 <%@ Import Namespace="Microsoft.SharePoint" %>
 <%@ Import Namespace="Microsoft.SharePoint.WebPartPages" %>
@@ -14,7 +15,7 @@
     static SPList List(string title, string[] fields, params string[] items)
     {
         SPList list = new SPList { Title = title };
-        SPView all = new SPView { Title = "All Items" }, first = new SPView { Title = "Only " + fields[0] };
+        SPView all = new SPView { Title = "All Items" }, first = new SPView { Title = "First two, only " + fields[0], Query = rows => rows.Take(2) };
         foreach (string field in fields)
         {
             list.Fields.Add(new SPField { Title = field, InternalName = field.Replace(" ", "_x0020_") });
