@@ -91,9 +91,7 @@ namespace GalvoRix
         public override ToolPart[] GetToolParts()
         {
             ToolPart[] toolparts = new ToolPart[2];
-            WebPartToolPart wptp = new WebPartToolPart();
-            CustomPropertyToolPart custom = new CustomPropertyToolPart();
-            toolparts[0] = wptp;
+            toolparts[0] = new WebPartToolPart();
             toolparts[1] = new GalvoRixActiveScrollToolPart();
             return toolparts;
         }

@@ -10,7 +10,7 @@ namespace Microsoft.SharePoint.WebPartPages
     {
         public virtual ToolPart[] GetToolParts()
         {
-            return new ToolPart[] { new WebPartToolPart(), new CustomPropertyToolPart() };
+            return new ToolPart[] { new WebPartToolPart() };
         }
 
         // Mono's WebParts.WebPart.Direction is not implemented, so the tag is rendered without it.
@@ -47,10 +47,6 @@ namespace Microsoft.SharePoint.WebPartPages
     }
 
     public class WebPartToolPart : ToolPart
-    {
-    }
-
-    public class CustomPropertyToolPart : ToolPart
     {
     }
 
