@@ -18,8 +18,9 @@
         SPView all = new SPView { Title = "All Items" }, first = new SPView { Title = "First two, only " + fields[0], Query = rows => rows.Take(2) };
         foreach (string field in fields)
         {
-            list.Fields.Add(new SPField { Title = field, InternalName = field.Replace(" ", "_x0020_") });
-            all.ViewFields.Add(field.Replace(" ", "_x0020_"));
+            SPField spField = new SPField { Title = field, InternalName = field.Replace(" ", "_x0020_") };
+            list.Fields.Add(spField);
+            all.ViewFields.Add(spField.InternalName);
         }
         first.ViewFields.Add(fields[0]);
         list.Views.Add(all);

@@ -6,12 +6,9 @@ using System.Web.UI.WebControls;
 
 namespace Microsoft.SharePoint.WebPartPages
 {
-    public class WebPart : System.Web.UI.WebControls.WebParts.WebPart
+    public abstract class WebPart : System.Web.UI.WebControls.WebParts.WebPart
     {
-        public virtual ToolPart[] GetToolParts()
-        {
-            return new ToolPart[] { new WebPartToolPart() };
-        }
+        public abstract ToolPart[] GetToolParts();
 
         // Mono's WebParts.WebPart.Direction is not implemented, so the tag is rendered without it.
         protected override void AddAttributesToRender(HtmlTextWriter writer)
@@ -53,7 +50,6 @@ namespace Microsoft.SharePoint.WebPartPages
     public enum Storage
     {
         None,
-        Personal,
         Shared
     }
 
